@@ -2,7 +2,8 @@ namespace MyChessClub.Mobile.Services;
 
 public static class AppConfigService
 {
-    public const string WebBaseUrl = "https://club-site.example";
+    public static readonly string WebBaseUrl =
+        Environment.GetEnvironmentVariable("MYCHESSCLUB_WEB_URL") ?? "https://club-site.example";
 
     public const string OfflineClockUrl = "file:///android_asset/chessclock.html?club=turk";
 

@@ -54,7 +54,7 @@ public static class RememberedUserStore
     public static string LaunchTitle()
     {
         var name = Name;
-        if (string.IsNullOrWhiteSpace(name)) return "Giriş yapılıyor... lütfen bekleyin";
+        if (string.IsNullOrWhiteSpace(name)) return AppConfigService.LaunchLoadingTitle;
         return Lang switch
         {
             "tr" => name + " olarak giriş yapılıyor...",
@@ -66,7 +66,7 @@ public static class RememberedUserStore
     }
 
     public static string LaunchSubtitle() => string.IsNullOrWhiteSpace(Name)
-        ? "Logging you in... please wait"
+        ? AppConfigService.LaunchLoadingSub
         : Lang switch
         {
             "tr" => "lütfen bekleyin",

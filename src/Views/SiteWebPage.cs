@@ -26,7 +26,7 @@ public class SiteWebPage : ContentPage
 
     public SiteWebPage()
     {
-        _web = new WebView { Source = "https://clubsite.example" };
+        _web = new WebView { Source = AppConfigService.WebBaseUrl };
         // Deep link: cold-start tap (pending URL) or notification arriving
         // while the app is open.
         DeepLinkService.Received += OnDeepLink;
@@ -61,7 +61,7 @@ public class SiteWebPage : ContentPage
                 if (e.Url.StartsWith("chessnative://share", StringComparison.OrdinalIgnoreCase))
                     _ = HandleNativeShareAsync(e.Url);
                 else if (e.Url.StartsWith("chessnative://clock", StringComparison.OrdinalIgnoreCase))
-                    _web.Source = "file:///android_asset/chessclock.html?club=turk";
+                    _web.Source = AppConfigService.OfflineClockUrl;
                 else
                     SetImmersive(e.Url.Contains("fullscreen/on"));
                 return;
@@ -91,10 +91,10 @@ public class SiteWebPage : ContentPage
     private void ShowOfflineOverlay()
     {
         var noNet = Connectivity.NetworkAccess != NetworkAccess.Internet;
-        _offlineTitle!.Text = noNet ? "İnternet bağlantısı yok" : "Siteye şu anda ulaşılamıyor";
+        _offlineTitle!.Text = noNet ? AppConfigService.OfflineNoInternetTitle : AppConfigService.OfflineServerDownTitle;
         _offlineSub!.Text = noNet
-            ? "No internet connection"
-            : "Bu genellikle geçicidir - lütfen birazdan tekrar deneyin.";
+            ? AppConfigService.OfflineNoInternetSub
+            : AppConfigService.OfflineServerDownSub;
         _offlineOverlay.IsVisible = true;
     }
 
@@ -118,13 +118,13 @@ public class SiteWebPage : ContentPage
                 if (!_lastLoadFailed) return; // already recovered
                 try
                 {
-                    var resp = await http.GetAsync("https://clubsite.example");
+                    var resp = await http.GetAsync(AppConfigService.WebBaseUrl);
                     if (resp.IsSuccessStatusCode)
                     {
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
                             SetRetryBusy(true);
-                            _web.Source = "https://clubsite.example";
+                            _web.Source = AppConfigService.WebBaseUrl;
                         });
                         return;
                     }
@@ -207,7 +207,7 @@ public class SiteWebPage : ContentPage
 
     private static bool IsOwnHost(string host)
     {
-        var own = new Uri("https://clubsite.example").Host;
+        var own = new Uri(AppConfigService.WebBaseUrl).Host;
         return host.Equals(own, StringComparison.OrdinalIgnoreCase) ||
                host.Equals("www." + own, StringComparison.OrdinalIgnoreCase) ||
                own.Equals("www." + host, StringComparison.OrdinalIgnoreCase);
@@ -339,7 +339,7 @@ public class SiteWebPage : ContentPage
     {
         var retryButton = new Button
         {
-            Text = "Tekrar dene",
+            Text = AppConfigService.OfflineRetryLabel,
             BackgroundColor = Color.FromArgb("#d4af37"),
             TextColor = Color.FromArgb("#1a1a2e"),
             CornerRadius = 22,
@@ -352,14 +352,14 @@ public class SiteWebPage : ContentPage
         {
             SetRetryBusy(true);
             if (_lastLoadFailed)
-                _web.Source = "https://clubsite.example";
+                _web.Source = AppConfigService.WebBaseUrl;
             else
                 _web.Reload();
         };
 
         var sensesBtn = new Button
         {
-            Text = "♟  Satranç Saati",
+            Text = AppConfigService.OfflineClockLabel,
             BackgroundColor = Colors.Transparent,
             TextColor = Color.FromArgb("#d4af37"),
             BorderColor = Color.FromArgb("#d4af37"),
@@ -370,7 +370,7 @@ public class SiteWebPage : ContentPage
             HorizontalOptions = LayoutOptions.Center
         };
         sensesBtn.Clicked += (_, _) =>
-            _web.Source = "file:///android_asset/chessclock.html?club=turk";
+            _web.Source = AppConfigService.OfflineClockUrl;
 
         var overlay = new Grid
         {
@@ -394,7 +394,7 @@ public class SiteWebPage : ContentPage
                 },
                 new Label
                 {
-                    Text = "İnternet bağlantısı yok",
+                    Text = AppConfigService.OfflineNoInternetTitle,
                     FontSize = 20,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Colors.White,
@@ -404,7 +404,7 @@ public class SiteWebPage : ContentPage
                 }.Also(l => _offlineTitle = l),
                 new Label
                 {
-                    Text = "No internet connection",
+                    Text = AppConfigService.OfflineNoInternetSub,
                     FontSize = 16,
                     TextColor = Color.FromArgb("#9ca3af"),
                     HorizontalTextAlignment = TextAlignment.Center,
