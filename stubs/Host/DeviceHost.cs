@@ -81,7 +81,7 @@ public static class DeviceHost
         (Layout)((ContentPage)Microsoft.Maui.Controls.Application.Current!.Windows[0].Page).Content!;
 
     static IEnumerable<Microsoft.Maui.Controls.View> Overlays =>
-        Content.Children.Where(v => v.IsVisible && v is not MauiWebView).SelectMany(Layout.Tree);
+        Content.Children.Where(v => v.IsVisible && v is not MauiWebView);
 
     static Intent LinkIntent(string? url)
     {
@@ -106,7 +106,7 @@ public static class DeviceHost
 
     static void Tap(string text)
     {
-        var button = Overlays.OfType<Microsoft.Maui.Controls.Button>()
+        var button = Overlays.SelectMany(Layout.Tree).OfType<Microsoft.Maui.Controls.Button>()
             .FirstOrDefault(b => b.IsEnabled && b.Text?.Contains(text) == true);
         if (button is null) StubDevice.Print("no button: " + text);
         else button.SendClicked();
@@ -127,7 +127,7 @@ public static class DeviceHost
     {
         var page = web.Current;
         StubDevice.Print("page: " + (page is null ? "none" : page.IsData ? Text(page.Html) : page.Url));
-        foreach (var overlay in Content.Children.Where(v => v.IsVisible && v is not MauiWebView))
+        foreach (var overlay in Overlays)
             StubDevice.Print("overlay: " + string.Join(" | ", Layout.Tree(overlay).Select(v => v switch
             {
                 Label label => label.Text,
