@@ -104,12 +104,13 @@ public class JobTests
     }
 
     [Fact]
-    public void Update_ReportsTheVersionDownloadsWithProgressAndOpensTheInstaller()
+    public void Update_ReportsTheVersionDownloadsFromTheSiteWithProgressAndOpensTheInstaller()
     {
         NewDevice();
         Run("screen");
         Assert.Contains("AppUpdate.getVersionCode = 1", Run("js AppUpdate.getVersionCode"));
         Assert.Contains("AppUpdate.getVersionName = 1.0", Run("js AppUpdate.getVersionName"));
+        Assert.Equal("", Run($"js AppUpdate.startUpdate [\"{Site.Url.Replace("127.0.0.1", "localhost")}app.apk\"]", "wait 1"));
         var update = Run($"js AppUpdate.startUpdate [\"{Site.Url}app.apk\"]", "wait 2");
         Assert.Contains("__appUpdateProgress(100)", update);
         Assert.Contains("__appUpdateReady()", update);

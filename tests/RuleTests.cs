@@ -21,7 +21,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void Tts_KeepsWhatComesBeforeItIsReadyAndListsAllVoicesForALanguageItLacks()
+    public void Tts_KeepsWhatComesBeforeItIsReadyAndFallsBackToEnglishForALanguageItLacks()
     {
         NewDevice();
         Assert.DoesNotContain("speech", Run("js NativeTts.speak [\"erken\"]"));
@@ -29,8 +29,8 @@ public class RuleTests
         Assert.Contains("NativeTts.setLanguage = false", Run("js NativeTts.setLanguage [\"tr\"]"));
         Assert.Contains("[\"tr-tr-x-cfs-local\"]", Run("js NativeTts.getVoices"));
         var other = Run("js NativeTts.setLanguage [\"de\"]", "js NativeTts.getVoices");
-        Assert.Contains("NativeTts.setLanguage = true", other);
-        Assert.Contains("\"en-us-x-sfg-network\",\"tr-tr-x-cfs-local\"", other);
+        Assert.Contains("NativeTts.setLanguage = false", other);
+        Assert.Contains("NativeTts.getVoices = [\"en-us-x-sfg-local\"]", other);
     }
 
     [Fact]

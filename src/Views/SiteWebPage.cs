@@ -205,7 +205,7 @@ public class SiteWebPage : ContentPage
         catch (Exception) { /* user cancelled the sheet - fine */ }
     }
 
-    private static bool IsOwnHost(string host)
+    internal static bool IsOwnHost(string host)
     {
         var own = new Uri(AppConfigService.WebBaseUrl).Host;
         return host.Equals(own, StringComparison.OrdinalIgnoreCase) ||

@@ -3,6 +3,8 @@ using Android.Content;
 using Android.Content.PM;
 using Java.Interop;
 using Microsoft.Maui.ApplicationModel;
+using MyChessClub.Mobile.Services;
+using MyChessClub.Mobile.Views;
 using System;
 using System.IO;
 using System.Net.Http;
@@ -61,13 +63,16 @@ public class AppUpdateBridge : Java.Lang.Object
         }
     }
 
-    /// <summary>Arka planda indirir; ilerlemeyi sayfaya bildirir
-    /// (window.__appUpdateProgress/Ready/Error).</summary>
+    /// <summary>Arka planda indirir (yalnızca sitenin kendi adresinden);
+    /// ilerlemeyi sayfaya bildirir (window.__appUpdateProgress/Ready/Error).</summary>
     [JavascriptInterface]
     [Export("startUpdate")]
     public void StartUpdate(string url)
     {
-        if (_busy || string.IsNullOrWhiteSpace(url))
+        if (_busy || string.IsNullOrWhiteSpace(url) ||
+            !Uri.TryCreate(url, UriKind.Absolute, out var uri) ||
+            uri.Scheme != new Uri(AppConfigService.WebBaseUrl).Scheme ||
+            !SiteWebPage.IsOwnHost(uri.Host))
             return;
 
         _busy = true;

@@ -81,8 +81,8 @@ public class NativeTtsBridge : Java.Lang.Object, TextToSpeech.IOnInitListener
                 _lang = "en";
                 return lang == "en";
             }
-            _lang = lang;
-            return true;
+            _lang = lang == "tr" ? lang : "en";
+            return _lang == lang;
         }
         catch
         {
