@@ -81,7 +81,7 @@ public class NativeTtsBridge : Java.Lang.Object, TextToSpeech.IOnInitListener
                 _lang = "en";
                 return lang == "en";
             }
-            _lang = lang == "tr" ? lang : "en";
+            _lang = locale.Language;
             return _lang == lang;
         }
         catch
