@@ -147,13 +147,13 @@ public class SiteWebPage : ContentPage
         _loadingOverlay.IsVisible = false;
         // Decide success against the navigation's url, not the webview's
         // current url.
-        var failedUrl = e.Url?.Contains("#chessapp-error") == true;
+        var isErrorPage = e.Url?.Contains(AppWebViewClient.ErrorMarker) == true;
         _lastLoadFailed =
-            failedUrl ||
+            isErrorPage ||
             e.Result == WebNavigationResult.Failure ||
             e.Result == WebNavigationResult.Timeout;
         SetRetryBusy(false);
-        if (_lastLoadFailed && !failedUrl)
+        if (_lastLoadFailed && !isErrorPage)
             ShowOfflineOverlay();
         else
             _offlineOverlay.IsVisible = false;
@@ -357,7 +357,7 @@ public class SiteWebPage : ContentPage
                 _web.Reload();
         };
 
-        var sensesBtn = new Button
+        var clockButton = new Button
         {
             Text = AppConfigService.OfflineClockLabel,
             BackgroundColor = Colors.Transparent,
@@ -369,7 +369,7 @@ public class SiteWebPage : ContentPage
             FontAttributes = FontAttributes.Bold,
             HorizontalOptions = LayoutOptions.Center
         };
-        sensesBtn.Clicked += (_, _) =>
+        clockButton.Clicked += (_, _) =>
             _web.Source = AppConfigService.OfflineClockUrl;
 
         var overlay = new Grid
@@ -412,7 +412,7 @@ public class SiteWebPage : ContentPage
                     Margin = new Thickness(24, 0)
                 }.Also(l => _offlineSub = l),
                 retryButton,
-                sensesBtn
+                clockButton
             }
         });
 
@@ -502,7 +502,7 @@ public class SiteWebPage : ContentPage
     }
 }
 
-internal static class GridExtensions
+internal static class ObjectExtensions
 {
     public static T Also<T>(this T item, Action<T> action)
     {
