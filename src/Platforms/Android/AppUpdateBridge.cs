@@ -88,8 +88,7 @@ public class AppUpdateBridge : Java.Lang.Object
                 if (File.Exists(path))
                     File.Delete(path);
 
-                var dl = new HttpClient { Timeout = TimeSpan.FromMinutes(5) };
-                using (var http = dl)
+                using (var http = new HttpClient { Timeout = TimeSpan.FromMinutes(5) })
                 using (var resp = await http.GetAsync(url, HttpCompletionOption.ResponseHeadersRead))
                 {
                     resp.EnsureSuccessStatusCode();
