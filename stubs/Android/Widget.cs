@@ -11,6 +11,8 @@ public class FrameLayout : Android.Views.View
 
     public class LayoutParams
     {
+        public const int MatchParent = -1;
+
         public LayoutParams(int width, int height) { }
     }
 }

@@ -37,7 +37,7 @@ public class FullscreenWebChromeClient : MauiWebChromeClient
         _customView = view;
         _callback = callback;
         view.SetBackgroundColor(global::Android.Graphics.Color.Black);
-        root.AddView(view, new FrameLayout.LayoutParams(-1, -1));
+        root.AddView(view, new FrameLayout.LayoutParams(FrameLayout.LayoutParams.MatchParent, FrameLayout.LayoutParams.MatchParent));
 
         SiteWebPage.SetImmersive(true);
     }
